@@ -38,12 +38,16 @@ public class PromotionTests : SceneTest
     }
 
     [Fact]
-    public void LandscapeDeviceGetsTheLandscapeImage()
+    public void LandscapeDeviceGetsTheLandscapeImageAtTheSameScaleOnEachShow()
     {
         Screen.width = 1920;
         Screen.height = 1080;
+        Host.Set(scene.promotionsManager, "showOnlyOnePromoPerVisit", false);
         var container = LoadOnSecondOpen(0);
         Assert.Equal(1024, container.sizeDelta.x);
+        Assert.Equal(0.95f, container.localScale.x, 4);
+        Tap("close");
+        RunUntil(() => Find("itms-apps://apps.example.com/solitaire") != null);
         Assert.Equal(0.95f, container.localScale.x, 4);
     }
 

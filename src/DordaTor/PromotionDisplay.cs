@@ -104,7 +104,7 @@ namespace DordaTor
 
             if (deviceSpecs.IsLandscape)
             {
-                AdsContainer.localScale = new Vector3(AdsContainer.localScale.x - 0.05f, AdsContainer.localScale.y - 0.05f, AdsContainer.localScale.z);
+                AdsContainer.localScale = new Vector3(1f - 0.05f, 1f - 0.05f, AdsContainer.localScale.z);
             }
             else
             {
