@@ -13,6 +13,7 @@ public class GameScene
     public readonly AudioMixer sfxMixer = new AudioMixer("SFX", "Normal", "Muted");
     public readonly AudioClip jingle = new AudioClip("Jingle", 2);
     public readonly FTUE ftue;
+    public readonly CompatibilityMigrater migrater;
     public readonly PromotionsManager promotionsManager;
     public readonly PromotionDisplay promotionDisplay;
 
@@ -21,6 +22,7 @@ public class GameScene
         root.SetActive(false);
         Application.version = "1.2.0";
         Application.identifier = "com.example.jigsaw";
+        Application.platform = RuntimePlatform.LinuxPlayer;
         Screen.width = 1080;
         Screen.height = 1920;
 
@@ -45,7 +47,9 @@ public class GameScene
         Host.Set(ftue.instructionSet, "instructions", System.Array.ConvertAll(instructions, n => AddButton(n, ftue.gameObject, false)));
         AddButton("StartTutorial", root).onClick.AddListener(ftue.StartRunning);
 
-        Host.Set(Add<CompatibilityMigrater>("Migrater", root), "androidKeysToSetTrue", new[] { "SavedGamesMigrated", "SettingsMigrated" });
+        migrater = Add<CompatibilityMigrater>("Migrater", root);
+        Host.Set(migrater, "androidKeysToSetTrue", new[] { "SavedGamesMigrated", "SettingsMigrated" });
+        Host.Set(migrater, "iOSKeysToSetTrue", new[] { "SettingsMigrated" });
 
         promotionsManager = Add<DataClient>("PromotionsManager", root).gameObject.AddComponent<PromotionsManager>();
         Host.Set(promotionsManager.GetComponent<DataClient>(), "settingsURL", promoSettingsURL);

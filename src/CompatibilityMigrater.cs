@@ -6,7 +6,7 @@ public class CompatibilityMigrater : MonoBehaviour
 {
 
     /// <summary>
-    /// Each key in this list is written as true every time this component wakes, not once.
+    /// Each key in this list is written as true every time this component wakes on any platform but iOS, not once.
     /// </summary>
     [SerializeField] private string[] androidKeysToSetTrue;
 
@@ -16,6 +16,7 @@ public class CompatibilityMigrater : MonoBehaviour
     private void Awake()
     {
         // We loop over each of the keys and set them to be true so that the latest version is compatible with them
-        foreach (var key in androidKeysToSetTrue) StorageHelper.SetBool(key, true);
+        var keysToSetTrue = Application.platform == RuntimePlatform.IPhonePlayer ? iOSKeysToSetTrue : androidKeysToSetTrue;
+        foreach (var key in keysToSetTrue) StorageHelper.SetBool(key, true);
     }
 }

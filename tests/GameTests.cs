@@ -23,6 +23,15 @@ public class GameTests : SceneTest
     }
 
     [Fact]
+    public void MigraterOnIOSSetsItsIOSKeysOnly()
+    {
+        UnityEngine.Application.platform = UnityEngine.RuntimePlatform.IPhonePlayer;
+        scene.Load();
+        Assert.False(StorageHelper.GetBool("SavedGamesMigrated", false));
+        Assert.True(StorageHelper.GetBool("SettingsMigrated", false));
+    }
+
+    [Fact]
     public void TutorialRunsItsInstructionsAndStoresCompletionBeforeTelling()
     {
         scene.Load();

@@ -86,8 +86,11 @@ namespace UnityEngine
     {
         public static string version { get; set; }
         public static string identifier { get; set; }
+        public static RuntimePlatform platform { get; set; }
         public static void OpenURL(string url) { Debug.Log("[opened] " + url); }
     }
+
+    public enum RuntimePlatform { LinuxPlayer, IPhonePlayer }
 
     public static class Screen
     {
