@@ -185,7 +185,7 @@ public class PromotionsManager : MonoBehaviour
         // Get download URL - infoData text
         string url = dataClient.GetAdInfoURLForDirIndex(PromoDirIndex);
         Debug.Log(url);
-        WWW www = new WWW(url);
+        using WWW www = new WWW(url);
         yield return www;
 
         if (www.error == null)
@@ -197,7 +197,7 @@ public class PromotionsManager : MonoBehaviour
             // Get download URL - promo texture
             url = dataClient.GetAdImageURLForDirIndex(PromoDirIndex);
             Debug.Log(url);
-            WWW wwwImage = new WWW(url);
+            using WWW wwwImage = new WWW(url);
             yield return wwwImage;
             if (wwwImage.error == null)
             {

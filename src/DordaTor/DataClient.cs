@@ -60,7 +60,7 @@ namespace DordaTor
 
         private IEnumerator DownloadSettings(DeviceSpecs deviceSpecs)
         {
-            WWW www = new WWW(settingsURL);
+            using WWW www = new WWW(settingsURL);
             yield return www;
 
             string error = www.error ?? ReadSettings(www.text, deviceSpecs);

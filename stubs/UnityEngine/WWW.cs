@@ -8,7 +8,7 @@ using StbImageSharp;
 
 namespace UnityEngine
 {
-    public class WWW
+    public class WWW : IDisposable
     {
         private static readonly HttpClient client = new HttpClient();
         private readonly Task<byte[]> download;
@@ -33,5 +33,8 @@ namespace UnityEngine
                 return new Texture2D(image.Width, image.Height);
             }
         }
+
+        // The download holds no native buffers here
+        public void Dispose() { }
     }
 }
