@@ -84,6 +84,7 @@ public class AudioPlayer : MonoBehaviour
 		else
 		{
 			Destroy(gameObject);
+			return;
 		}
 
 		// Setup the audio source and the background track
