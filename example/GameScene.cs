@@ -13,7 +13,6 @@ public class GameScene
     public readonly AudioMixer sfxMixer = new AudioMixer("SFX", "Normal", "Muted");
     public readonly AudioClip jingle = new AudioClip("Jingle", 2);
     public readonly FTUE ftue;
-    public readonly CompatibilityMigrater migrater;
     public readonly PromotionsManager promotionsManager;
     public readonly PromotionDisplay promotionDisplay;
 
@@ -47,7 +46,7 @@ public class GameScene
         Host.Set(ftue.instructionSet, "instructions", System.Array.ConvertAll(instructions, n => AddButton(n, ftue.gameObject, false)));
         AddButton("StartTutorial", root).onClick.AddListener(ftue.StartRunning);
 
-        migrater = Add<CompatibilityMigrater>("Migrater", root);
+        var migrater = Add<CompatibilityMigrater>("Migrater", root);
         Host.Set(migrater, "androidKeysToSetTrue", new[] { "SavedGamesMigrated", "SettingsMigrated" });
         Host.Set(migrater, "iOSKeysToSetTrue", new[] { "SettingsMigrated" });
 
