@@ -110,7 +110,7 @@ namespace DordaTor
             {
                 // Portrait scale is the texture aspect over the device aspect, e.g. 1024x2048
                 // (0.5) on a 0.5625 screen gives about 0.889, minus 0.05.
-                var aspectRatio = ((float)texture.width / (float)texture.height);
+                var aspectRatio = (float)texture.width / texture.height;
                 var _scale = aspectRatio / deviceSpecs.AspectRatio;
                 AdsContainer.localScale = new Vector3(_scale - 0.05f, _scale - 0.05f, _scale);
             }
