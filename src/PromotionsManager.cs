@@ -107,7 +107,7 @@ public class PromotionsManager : MonoBehaviour
     {
         if (error || promotion == null)
         {
-            Debug.LogErrorFormat("AdsManager cannot display promotion!");
+            Debug.LogError("AdsManager cannot display promotion!");
             return;
         }
 
