@@ -94,10 +94,10 @@ namespace DordaTor
                 Color color = Color.white;
                 color.a = 0;
                 btnImg.color = color;
-                Button btn1 = go.AddComponent<Button>();
+                Button button = go.AddComponent<Button>();
                 // The foreach variable is fresh on each pass, so each listener keeps its own Click
                 // string.
-                btn1.onClick.AddListener(() => { HandleClick(btn.Click); });
+                button.onClick.AddListener(() => { HandleClick(btn.Click); });
 
 
             }
@@ -111,8 +111,8 @@ namespace DordaTor
                 // Portrait scale is the texture aspect over the device aspect, e.g. 1024x2048
                 // (0.5) on a 0.5625 screen gives about 0.889, minus 0.05.
                 var aspectRatio = (float)texture.width / texture.height;
-                var _scale = aspectRatio / deviceSpecs.AspectRatio;
-                AdsContainer.localScale = new Vector3(_scale - 0.05f, _scale - 0.05f, _scale);
+                var scale = aspectRatio / deviceSpecs.AspectRatio;
+                AdsContainer.localScale = new Vector3(scale - 0.05f, scale - 0.05f, scale);
             }
 
         }
